@@ -888,6 +888,27 @@ public class RectW
 	}
 }
 
+public class Pos2
+{
+	public int x, y;
+
+	public Pos2(int px, int py)
+	{
+		x = px;
+		y = py;
+	}
+
+	public static explicit operator Pos2(Vector2 v)
+	{
+		return new Pos2((int)v.x, (int)v.y);
+	}
+
+	public static explicit operator Pos2(Vector3 v)
+	{
+		return new Pos2((int)v.x, (int)v.y);
+	}
+}
+
 public class IE
 {
 	public Texture2D MyTexture;

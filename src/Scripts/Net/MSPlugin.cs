@@ -10,8 +10,8 @@ public class MSPlugin : MonoBehaviour {
     [HideInInspector]
     public int Level;
 
-    string IP = "203.0.113.10";
-    int Port = 8889;
+    public string IP = "203.0.113.10";
+    public int Port = 8889;
 
     bool Server;
 
