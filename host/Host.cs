@@ -16,6 +16,11 @@ public static class Host {
     static double nextFrame;
     static bool held;
 
+    // As in Unity, an exception on one of the game's socket threads is written to the console and the game goes on.
+    static Host() {
+        System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.WriteLine(e); return true; });
+    }
+
     public static void Start(string[] args) {
         Scenes.Comercial = args.Contains("--comercial");
         Scenes.Sensor = args.Contains("--sensor");
@@ -141,7 +146,6 @@ public static class Host {
     }
 
     public static void Main(string[] args) {
-        System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.WriteLine(e); return true; });
         RealTime = true;
         Start(args);
         BlockingCollection<string> lines = new BlockingCollection<string>();

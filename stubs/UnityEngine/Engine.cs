@@ -196,7 +196,7 @@ namespace UnityEngine {
                     continue;
                 }
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                    if (own || f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly && Serialized(f.FieldType)) {
+                    if (own || f.IsPublic && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && Serialized(f.FieldType)) {
                         f.SetValue(to, CopyValue(f.GetValue(from), map));
                     }
                 }
