@@ -99,7 +99,7 @@ public static class Host {
                 break;
             case "up":
                 Pointer(Input.mouse.x, UnityEngine.Screen.height - Input.mouse.y, TouchPhase.Ended);
-                Frame();
+                Frames(2);
                 break;
             case "press":
                 KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);

@@ -8,12 +8,14 @@ public static class Play {
 
     public static string Menu(params string[] args) {
         Host.RealTime = false;
+        GlobalVars.Pause = GlobalVars.Inventory = false;
         Host.Start(args.Contains("--master") ? args : args.Concat(new[] { "--master", NoMaster }).ToArray());
         return Do("wait 70");
     }
 
     public static string Offline(params string[] args) {
         Menu(args);
+        Rand.Seed = 4242;
         Do("click Play");
         Do("click OfflineMod");
         return Do("wait 130");

@@ -36,7 +36,8 @@ public class InvVisualiser : MonoBehaviour {
         DrawFastInv();
     }
     public void DrawClothInv(){
-
+        int a = IO.DrawInventory(new RectW(MainInvRect.posX - WidthCountSecCI * (ScaleSection + IndentSection), MainInvRect.posY, ScaleSection, ScaleSection), InvCell, PI.Parts[0].Length, WidthCountSecCI, IndentSection, ItemDamageBackTex, ItemDamageForvTex, PI.Parts[0].MyObjs);
+        DragAndDrop(a, 0);
     }
     public void DrawMainInv() {
         int a = IO.DrawInventory(MainInvRect, InvCell, PI.Parts[1].Length, WidthCountMainCI, IndentSection, ItemDamageBackTex, ItemDamageForvTex, PI.Parts[1].MyObjs);
