@@ -26,11 +26,58 @@ public static class Play {
         return Host.Screen();
     }
 
+    // Lets frames run in real time until the condition holds (at most the given frames).
+    public static void Until(System.Func<bool> done, int frames) {
+        Host.RealTime = true;
+        for (int i = 0; i < frames && !done(); i++) {
+            Host.Frame();
+        }
+        Host.RealTime = false;
+        Assert.True(done());
+    }
+
     public static GameObject Me { get { return GlobalVars.MyNetGO.gameObject; } }
 
     public static void Shows(string screen, params string[] names) {
         foreach (string name in names) {
             Assert.Contains(name, screen);
         }
+    }
+}
+
+// A second game: the host in a child process, driven through its standard input.
+public sealed class Child : System.IDisposable {
+    readonly System.Diagnostics.Process process;
+    readonly System.Text.StringBuilder output = new System.Text.StringBuilder();
+
+    public Child(params string[] args) {
+        System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("dotnet") {
+            RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+        start.ArgumentList.Add(System.IO.Path.Combine(System.AppContext.BaseDirectory, "host.dll"));
+        foreach (string a in args) {
+            start.ArgumentList.Add(a);
+        }
+        process = System.Diagnostics.Process.Start(start);
+        process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+        process.BeginOutputReadLine();
+    }
+
+    public string Output { get { lock (output) { return output.ToString(); } } }
+
+    // Runs the command there while this game's frames go on; gives the screen it printed after it.
+    public string Do(string command) {
+        string echo = "> " + command + "\n";
+        int before = Output.Split(echo).Length;
+        process.StandardInput.WriteLine(command);
+        Play.Until(() => Output.Split(echo).Length > before, 1800);
+        string[] parts = Output.Split(echo);
+        return parts[parts.Length - 1];
+    }
+
+    public void Dispose() {
+        if (!process.HasExited) {
+            process.Kill();
+        }
+        process.WaitForExit();
     }
 }

@@ -9,6 +9,8 @@ public class TransSync : MonoBehaviour {
     public enum CalcType { Serv = 0, Client = 1 }
     public CalcType PosCT = CalcType.Serv, RotCT = CalcType.Serv, SclCT = CalcType.Serv;
 
+    void Start() { NewPos = transform.position; NewRot = transform.eulerAngles; NewScl = transform.localScale; }
+
     void CheckTrans() {
         string S;
         if (Net.IServer && PosCT == CalcType.Serv || (Net.IServer && !Net.ComercialServer || Net.IClient && PosCT == CalcType.Client)) {

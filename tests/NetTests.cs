@@ -1,0 +1,201 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+public class NetTests {
+    static string Master(int port) { return "127.0.0.1:" + port; }
+
+    // What the master server answers a menu.
+    static string List(int port) {
+        using (TcpClient c = new TcpClient("127.0.0.1", port)) {
+            c.GetStream().Write(Encoding.UTF8.GetBytes("GS|"));
+            byte[] buffer = new byte[1024];
+            return Encoding.UTF8.GetString(buffer, 0, c.GetStream().Read(buffer, 0, buffer.Length));
+        }
+    }
+
+    static TcpClient Register(int port, string entry) {
+        TcpClient c = new TcpClient("127.0.0.1", port);
+        c.GetStream().Write(Encoding.UTF8.GetBytes(entry));
+        Play.Until(() => List(port).Contains(entry.Substring(2)), 300);
+        return c;
+    }
+
+    static string ServersData { get { return Engine.objects.Select(g => g.GetComponent<Menu>()).First(m => m != null).ServersData ?? string.Empty; } }
+
+    static Vector3 CameraIn(string screen) {
+        string line = screen.Split('\n').Last(l => l.StartsWith("camera ("));
+        float[] v = line.Substring(8, line.IndexOf(')') - 8).Split(", ").Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+        return new Vector3(v[0], v[1], v[2]);
+    }
+
+    static int Placed { get { return Engine.objects.Count(g => g.layer == 0 && g.GetComponent<BuildObj>() != null); } }
+
+    [Fact]
+    public void MasterServerListsHostsWhileTheirConnectionLastsEvenFromSplitMessages() {
+        MasterServer.Server master = new MasterServer.Server(18900);
+        master.Start();
+        try {
+            Assert.Equal("|", List(18900));
+            using (TcpClient host = new TcpClient("127.0.0.1", 18900)) {
+                host.GetStream().Write(Encoding.UTF8.GetBytes("S@25537@0@STF"));
+                host.GetStream().Write(Encoding.UTF8.GetBytes(" Server@100@1@|S@25537@0@STF Server@100@2@|"));
+                Play.Until(() => List(18900) == "S@127.0.0.1@25537@0@STF Server@100@2@|", 300);
+            }
+            Play.Until(() => List(18900) == "|", 300);
+        } finally {
+            master.Stop();
+        }
+    }
+
+    [Fact]
+    public void ServerListShowsHostsAndCreateServerAndWithoutAnyGoesBackToTheModes() {
+        Play.Menu();
+        Play.Do("click Play");
+        Play.Do("click MultyPlayer");
+        Play.Shows(Play.Do("wait 1"), "\"OfflineMod\"", "\"MultyPlayer\"");
+        MasterServer.Server master = new MasterServer.Server(18901);
+        master.Start();
+        try {
+            Play.Menu("--master", Master(18901));
+            Play.Do("click Play");
+            Play.Until(() => ServersData == "|", 300);
+            Play.Do("click MultyPlayer");
+            Play.Shows(Play.Do("wait 1"), "\"OfflineMod\"");
+            using (TcpClient other = Register(18901, "S@25599@1@Gone@10@3@|")) {
+                Play.Until(() => ServersData.Contains("Gone"), 300);
+                Play.Do("click MultyPlayer");
+                string list = Play.Do("wait 30");
+                Play.Shows(list, "\"Create server\"", "\"Gone 3/10\"");
+                Assert.DoesNotContain("OfflineMod", list);
+                Play.Do("click Gone 3/10");
+                Play.Until(() => Application.loadedLevel == 1, 300);
+                Play.Until(() => Application.loadedLevel == 0, 300);
+                Play.Shows(Play.Do("wait 1"), "\"Play\"");
+            }
+        } finally {
+            master.Stop();
+        }
+    }
+
+    [Fact]
+    public void ClientJoinsTheSameWorldSeesTheHostAndItsMovesAndBuildsAndLaterJoinersGetThem() {
+        MasterServer.Server master = new MasterServer.Server(18902);
+        master.Start();
+        try {
+            using (Child a = new Child("--master", Master(18902))) {
+                a.Do("wait 70");
+                a.Do("click Play");
+                a.Do("click OfflineMod");
+                Vector3 aView = CameraIn(a.Do("wait 130"));
+                Play.Menu("--master", Master(18902));
+                Play.Do("click Play");
+                Play.Until(() => ServersData.Contains("STF Server@100@1@"), 300);
+                Play.Shows(Play.Do("click MultyPlayer"), "\"STF Server 1/100\"", "\"Create server\"");
+                Play.Do("click STF Server 1/100");
+                Play.Until(() => Net.IClient && Camera.main != null && Math.Abs(Camera.main.transform.position.y - aView.y) < 0.01f, 600);
+                Assert.Equal((64f, 64f), (Camera.main.transform.position.x, Camera.main.transform.position.z));
+                Transform host = InOutPlayersControlSys.GetPlayer(-1).transform;
+                Play.Until(() => Vector3.Distance(host.position, aView) < 2 && host.localScale.y == 1, 300);
+                a.Do("press W 60");
+                Play.Until(() => host.position.z > 67, 300);
+                int placed = Placed;
+                a.Do("click Texs[0]");
+                a.Do("press LeftControl");
+                Play.Until(() => Placed == placed + 1, 300);
+                Play.Do("click Texs[0]");
+                Play.Do("press LeftControl");
+                Play.Until(() => Placed == placed + 2, 300);
+                Assert.NotEqual(0.01f, Net.Ping);
+                Play.Do("click PauseButton");
+                Play.Do("click Main menu");
+                Play.Do("wait 1");
+                Play.Do("click Play");
+                Play.Until(() => ServersData.Contains("STF Server@100@1@"), 600);
+                Play.Do("click MultyPlayer");
+                Play.Do("click STF Server 1/100");
+                Play.Until(() => Net.IClient && Placed == 2, 600);
+            }
+        } finally {
+            master.Stop();
+        }
+    }
+
+    [Fact]
+    public void HostSeesAJoinersMovesAndTheListCountUntilItLeaves() {
+        MasterServer.Server master = new MasterServer.Server(18903);
+        master.Start();
+        try {
+            Play.Offline("--master", Master(18903));
+            using (Child b = new Child("--master", Master(18903))) {
+                b.Do("wait 70");
+                b.Do("click Play");
+                Play.Shows(b.Do("click MultyPlayer"), "\"STF Server 1/100\"");
+                b.Do("click STF Server 1/100");
+                Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 2, 600);
+                Transform joiner = InOutPlayersControlSys.GetPlayer(0).transform;
+                Play.Until(() => List(18903).Contains("@100@2@"), 300);
+                b.Do("wait 70");
+                float z = joiner.position.z;
+                b.Do("press W 60");
+                Play.Until(() => joiner.position.z > z + 3, 300);
+                b.Do("click PauseButton");
+                b.Do("click Main menu");
+                Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 1 && !joiner, 300);
+                Play.Until(() => List(18903).Contains("@100@1@"), 300);
+            }
+        } finally {
+            master.Stop();
+        }
+    }
+
+    [Fact]
+    public void DedicatedServerHasNoOwnPlayerShowsItsCameraAndMovesJoinersFromTheirButtons() {
+        MasterServer.Server master = new MasterServer.Server(18904);
+        master.Start();
+        try {
+            using (TcpClient other = Register(18904, "S@25599@0@Other@100@0@|")) {
+                Play.Menu("--comercial", "--master", Master(18904));
+                Play.Do("click Play");
+                Play.Until(() => ServersData.Contains("Other"), 300);
+                Play.Do("click MultyPlayer");
+                Play.Do("click Create server");
+                Play.Until(() => Net.IServer && Camera.main != null, 300);
+                Assert.Equal(("CAMSCamera", 0, true), (Camera.main.gameObject.name, InOutPlayersControlSys.GetPlayersCount(), Net.ComercialServer));
+                Play.Until(() => List(18904).Contains("@25538@1@STF Server@100@0@"), 300);
+                using (Child b = new Child("--master", Master(18904))) {
+                    b.Do("wait 70");
+                    b.Do("click Play");
+                    b.Do("click MultyPlayer");
+                    b.Do("click STF Server 0/100");
+                    Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 1, 600);
+                    GameObject joiner = InOutPlayersControlSys.GetPlayer(0);
+                    b.Do("wait 70");
+                    float z = joiner.transform.position.z;
+                    b.Do("press W 30");
+                    Assert.True(joiner.GetComponent<CharacterController>() != null);
+                    Play.Until(() => joiner.transform.position.z > z + 1, 300);
+                }
+            }
+        } finally {
+            master.Stop();
+        }
+    }
+
+    [Fact]
+    public void ServerReadsAMessageThatArrivesInTwoReads() {
+        Play.Offline();
+        using (TcpClient raw = new TcpClient("127.0.0.1", 25537)) {
+            Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 2, 300);
+            raw.GetStream().Write(Encoding.UTF8.GetBytes("PB@1@"));
+            Play.Until(() => true, 5);
+            raw.GetStream().Write(Encoding.UTF8.GetBytes("-1@|"));
+            PlayerScript joiner = InOutPlayersControlSys.GetPlayer(0).GetComponent<PlayerScript>();
+            Play.Until(() => joiner.MoveUp == 1 && joiner.MoveRight == -1, 300);
+        }
+    }
+}
