@@ -8,7 +8,9 @@ public static class Play {
 
     public static string Menu(params string[] args) {
         Host.RealTime = false;
+        // as the game at its start: these statics outlive a game
         GlobalVars.Pause = GlobalVars.Inventory = false;
+        GlobalVars.MyNetNum = -2;
         Host.Start(args.Contains("--master") ? args : args.Concat(new[] { "--master", NoMaster }).ToArray());
         return Do("wait 70");
     }

@@ -5,12 +5,11 @@ using System.Linq;
 
 namespace UnityEngine {
     public class Collider : Component {
-        public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
         internal virtual void Bounds(out Vector3 min, out Vector3 max) { min = max = transform.position; }
         internal virtual bool Raycast(Ray ray, out float distance) { distance = 0; return false; }
-        internal bool Live { get { return !destroyed && enabled && gameObject.activeInHierarchy; } }
+        internal bool Live { get { return !destroyed && gameObject.activeInHierarchy; } }
 
         // An oriented box of this size around a local centre, in this collider's transform.
         internal void BoxBounds(Vector3 centre, Vector3 size, out Vector3 min, out Vector3 max) {
