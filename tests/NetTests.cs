@@ -131,6 +131,7 @@ public class NetTests {
         master.Start();
         try {
             Play.Offline("--master", Master(18903));
+            Play.Until(() => List(18903).Contains("STF Server@100@1@"), 300);
             using (Child b = new Child("--master", Master(18903))) {
                 b.Do("wait 70");
                 b.Do("click Play");
