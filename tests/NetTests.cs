@@ -33,6 +33,14 @@ public class NetTests {
         return new Vector3(v[0], v[1], v[2]);
     }
 
+    // The list as the joiner's menu shows it, asked again (every 2 s) until the master's answer has come.
+    static void Listed(Child b, string entry) {
+        for (int i = 0; i < 5 && !b.Do("click MultyPlayer").Contains("\"" + entry + "\""); i++) {
+            b.Do("wait 120");
+        }
+        Assert.Contains("\"" + entry + "\"", b.Do("wait 1"));
+    }
+
     static int Placed { get { return Engine.objects.Count(g => g.layer == 0 && g.GetComponent<BuildObj>() != null); } }
 
     [Fact]
@@ -135,7 +143,7 @@ public class NetTests {
             using (Child b = new Child("--master", Master(18903))) {
                 b.Do("wait 70");
                 b.Do("click Play");
-                Play.Shows(b.Do("click MultyPlayer"), "\"STF Server 1/100\"");
+                Listed(b, "STF Server 1/100");
                 b.Do("click STF Server 1/100");
                 Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 2, 600);
                 Transform joiner = InOutPlayersControlSys.GetPlayer(0).transform;
@@ -171,7 +179,7 @@ public class NetTests {
                 using (Child b = new Child("--master", Master(18904))) {
                     b.Do("wait 70");
                     b.Do("click Play");
-                    b.Do("click MultyPlayer");
+                    Listed(b, "STF Server 0/100");
                     b.Do("click STF Server 0/100");
                     Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 1, 600);
                     GameObject joiner = InOutPlayersControlSys.GetPlayer(0);
@@ -193,7 +201,8 @@ public class NetTests {
         using (TcpClient raw = new TcpClient("127.0.0.1", 25537)) {
             Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 2, 300);
             raw.GetStream().Write(Encoding.UTF8.GetBytes("PB@1@"));
-            Play.Until(() => true, 5);
+            Host.RealTime = true;
+            Host.Frames(10);
             raw.GetStream().Write(Encoding.UTF8.GetBytes("-1@|"));
             PlayerScript joiner = InOutPlayersControlSys.GetPlayer(0).GetComponent<PlayerScript>();
             Play.Until(() => joiner.MoveUp == 1 && joiner.MoveRight == -1, 300);

@@ -848,7 +848,7 @@ public static class Net {
                 connections[index].PauseRead = true;
                 string smb = connections[index].MyReadMessage;
                 int spl = GetIndexOfEnd('|', smb);
-                connections[index].MyReadMessage = string.Empty;
+                connections[index].MyReadMessage = spl > -1 ? string.Empty : smb;
                 if (!string.IsNullOrEmpty(smb) && spl > -1)
                 {
                     string PNum = "<" + index + ">";

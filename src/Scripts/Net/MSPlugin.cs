@@ -129,7 +129,7 @@ public class MSPlugin : MonoBehaviour {
                     connections[i].PauseRead = true;
                     string S = connections[i].MyReadMessage;
                     int EndIndex = GetIndexOfEnd('|', S);
-                    connections[i].MyReadMessage = string.Empty;
+                    connections[i].MyReadMessage = EndIndex > -1 ? string.Empty : S;
                     if (!string.IsNullOrEmpty(S) && EndIndex > -1) {
                         string ms;
                         if (EndIndex < S.Length - 1) {
