@@ -18,6 +18,17 @@ public class NetTests {
         }
     }
 
+    // A master server on this port for the length of one test.
+    static void WithMaster(int port, Action run) {
+        MasterServer.Server master = new MasterServer.Server(port);
+        master.Start();
+        try {
+            run();
+        } finally {
+            master.Stop();
+        }
+    }
+
     static TcpClient Register(int port, string entry) {
         TcpClient c = new TcpClient("127.0.0.1", port);
         c.GetStream().Write(Encoding.UTF8.GetBytes(entry));
@@ -33,21 +44,22 @@ public class NetTests {
         return new Vector3(v[0], v[1], v[2]);
     }
 
-    // The list as the joiner's menu shows it, asked again (every 2 s) until the master's answer has come.
-    static void Listed(Child b, string entry) {
+    // The joiner picks the entry from its server list, asked again (every 2 s) until the master's answer has come.
+    static void Join(Child b, string entry) {
+        b.Do("wait 70");
+        b.Do("click Play");
         for (int i = 0; i < 5 && !b.Do("click MultyPlayer").Contains("\"" + entry + "\""); i++) {
             b.Do("wait 120");
         }
         Assert.Contains("\"" + entry + "\"", b.Do("wait 1"));
+        b.Do("click " + entry);
     }
 
     static int Placed { get { return Engine.objects.Count(g => g.layer == 0 && g.GetComponent<BuildObj>() != null); } }
 
     [Fact]
     public void MasterServerListsHostsWhileTheirConnectionLastsEvenFromSplitMessages() {
-        MasterServer.Server master = new MasterServer.Server(18900);
-        master.Start();
-        try {
+        WithMaster(18900, () => {
             Assert.Equal("|", List(18900));
             using (TcpClient host = new TcpClient("127.0.0.1", 18900)) {
                 host.GetStream().Write(Encoding.UTF8.GetBytes("S@25537@0@STF"));
@@ -55,9 +67,7 @@ public class NetTests {
                 Play.Until(() => List(18900) == "S@127.0.0.1@25537@0@STF Server@100@2@|", 300);
             }
             Play.Until(() => List(18900) == "|", 300);
-        } finally {
-            master.Stop();
-        }
+        });
     }
 
     [Fact]
@@ -66,9 +76,7 @@ public class NetTests {
         Play.Do("click Play");
         Play.Do("click MultyPlayer");
         Play.Shows(Play.Do("wait 1"), "\"OfflineMod\"", "\"MultyPlayer\"");
-        MasterServer.Server master = new MasterServer.Server(18901);
-        master.Start();
-        try {
+        WithMaster(18901, () => {
             Play.Menu("--master", Master(18901));
             Play.Do("click Play");
             Play.Until(() => ServersData == "|", 300);
@@ -85,16 +93,12 @@ public class NetTests {
                 Play.Until(() => Application.loadedLevel == 0, 300);
                 Play.Shows(Play.Do("wait 1"), "\"Play\"");
             }
-        } finally {
-            master.Stop();
-        }
+        });
     }
 
     [Fact]
     public void ClientJoinsTheSameWorldSeesTheHostAndItsMovesAndBuildsAndLaterJoinersGetThem() {
-        MasterServer.Server master = new MasterServer.Server(18902);
-        master.Start();
-        try {
+        WithMaster(18902, () => {
             using (Child a = new Child("--master", Master(18902))) {
                 a.Do("wait 70");
                 a.Do("click Play");
@@ -128,23 +132,16 @@ public class NetTests {
                 Play.Do("click STF Server 1/100");
                 Play.Until(() => Net.IClient && Placed == 2, 600);
             }
-        } finally {
-            master.Stop();
-        }
+        });
     }
 
     [Fact]
     public void HostSeesAJoinersMovesAndTheListCountUntilItLeaves() {
-        MasterServer.Server master = new MasterServer.Server(18903);
-        master.Start();
-        try {
+        WithMaster(18903, () => {
             Play.Offline("--master", Master(18903));
             Play.Until(() => List(18903).Contains("STF Server@100@1@"), 300);
             using (Child b = new Child("--master", Master(18903))) {
-                b.Do("wait 70");
-                b.Do("click Play");
-                Listed(b, "STF Server 1/100");
-                b.Do("click STF Server 1/100");
+                Join(b, "STF Server 1/100");
                 Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 2, 600);
                 Transform joiner = InOutPlayersControlSys.GetPlayer(0).transform;
                 Play.Until(() => List(18903).Contains("@100@2@"), 300);
@@ -157,16 +154,12 @@ public class NetTests {
                 Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 1 && !joiner, 300);
                 Play.Until(() => List(18903).Contains("@100@1@"), 300);
             }
-        } finally {
-            master.Stop();
-        }
+        });
     }
 
     [Fact]
     public void DedicatedServerHasNoOwnPlayerShowsItsCameraAndMovesJoinersFromTheirButtons() {
-        MasterServer.Server master = new MasterServer.Server(18904);
-        master.Start();
-        try {
+        WithMaster(18904, () => {
             using (TcpClient other = Register(18904, "S@25599@0@Other@100@0@|")) {
                 Play.Menu("--comercial", "--master", Master(18904));
                 Play.Do("click Play");
@@ -177,10 +170,7 @@ public class NetTests {
                 Assert.Equal(("CAMSCamera", 0, true), (Camera.main.gameObject.name, InOutPlayersControlSys.GetPlayersCount(), Net.ComercialServer));
                 Play.Until(() => List(18904).Contains("@25538@1@STF Server@100@0@"), 300);
                 using (Child b = new Child("--master", Master(18904))) {
-                    b.Do("wait 70");
-                    b.Do("click Play");
-                    Listed(b, "STF Server 0/100");
-                    b.Do("click STF Server 0/100");
+                    Join(b, "STF Server 0/100");
                     Play.Until(() => InOutPlayersControlSys.GetPlayersCount() == 1, 600);
                     GameObject joiner = InOutPlayersControlSys.GetPlayer(0);
                     b.Do("wait 70");
@@ -190,9 +180,7 @@ public class NetTests {
                     Play.Until(() => joiner.transform.position.z > z + 1, 300);
                 }
             }
-        } finally {
-            master.Stop();
-        }
+        });
     }
 
     [Fact]

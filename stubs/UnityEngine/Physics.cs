@@ -139,7 +139,7 @@ namespace UnityEngine {
             return t;
         }
 
-        static IEnumerable<Collider> Colliders() {
+        static List<Collider> Colliders() {
             return Engine.objects.SelectMany(g => g.components).OfType<Collider>().Where(c => c.Live).ToList();
         }
 
@@ -155,7 +155,7 @@ namespace UnityEngine {
 
         // Once a frame: OnTriggerEnter/OnTriggerExit where a trigger starts or stops overlapping a collider of another hierarchy.
         internal static void Triggers() {
-            List<Collider> all = Colliders().ToList();
+            List<Collider> all = Colliders();
             Dictionary<Collider, (Vector3, Vector3)> bounds = all.ToDictionary(c => c, c => { c.Bounds(out Vector3 lo, out Vector3 hi); return (lo, hi); });
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++) {

@@ -44,15 +44,10 @@ namespace UnityEngine {
 
     public class Texture : Object { }
 
+    // A blank placeholder: nothing is rendered, so its pixels are not kept.
     public class Texture2D : Texture {
-        Color[] pixels;
-        int width;
-
-        public Texture2D(int width, int height) {
-            this.width = width;
-            pixels = new Color[width * height];
-        }
-        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public Texture2D(int width, int height) { }
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
     }
 
