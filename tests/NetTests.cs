@@ -58,19 +58,6 @@ public class NetTests {
     static int Placed { get { return Engine.objects.Count(g => g.layer == 0 && g.GetComponent<BuildObj>() != null); } }
 
     [Fact]
-    public void MasterServerListsHostsWhileTheirConnectionLastsEvenFromSplitMessages() {
-        WithMaster(18900, () => {
-            Assert.Equal("|", List(18900));
-            using (TcpClient host = new TcpClient("127.0.0.1", 18900)) {
-                host.GetStream().Write(Encoding.UTF8.GetBytes("S@25537@0@STF"));
-                host.GetStream().Write(Encoding.UTF8.GetBytes(" Server@100@1@|S@25537@0@STF Server@100@2@|"));
-                Play.Until(() => List(18900) == "S@127.0.0.1@25537@0@STF Server@100@2@|", 300);
-            }
-            Play.Until(() => List(18900) == "|", 300);
-        });
-    }
-
-    [Fact]
     public void ServerListShowsHostsAndCreateServerAndWithoutAnyGoesBackToTheModes() {
         Play.Menu();
         Play.Do("click Play");

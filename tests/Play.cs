@@ -71,7 +71,12 @@ public sealed class Child : System.IDisposable {
         string echo = "> " + command + "\n";
         int before = Output.Split(echo).Length;
         process.StandardInput.WriteLine(command);
-        Play.Until(() => Output.Split(echo).Length > before, 1800);
+        Play.Until(() => Output.Split(echo).Length > before && After(echo).Split('\n').Any(l => l.StartsWith("camera (") || l == "no camera"), 1800);
+        return After(echo);
+    }
+
+    // What was printed after the last echo of the command: the screen ends with its camera line.
+    string After(string echo) {
         string[] parts = Output.Split(echo);
         return parts[parts.Length - 1];
     }
