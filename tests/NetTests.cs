@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
@@ -55,6 +56,24 @@ public class NetTests {
         b.Do("click " + entry);
     }
 
+    // The stack of each exception thrown inside Net's or MSPlugin's ExitPlayer, on any thread, while the steps run.
+    static string[] ThrownInExitPlayer(Action run) {
+        System.Collections.Concurrent.ConcurrentBag<string> stacks = new System.Collections.Concurrent.ConcurrentBag<string>();
+        EventHandler<System.Runtime.ExceptionServices.FirstChanceExceptionEventArgs> seen = (s, e) => {
+            string stack = Environment.StackTrace;
+            if (stack.Contains("at Net.ExitPlayer(") || stack.Contains("at MSPlugin.ExitPlayer(")) {
+                stacks.Add(stack);
+            }
+        };
+        AppDomain.CurrentDomain.FirstChanceException += seen;
+        try {
+            run();
+        } finally {
+            AppDomain.CurrentDomain.FirstChanceException -= seen;
+        }
+        return stacks.ToArray();
+    }
+
     static int Placed { get { return Engine.objects.Count(g => g.layer == 0 && g.GetComponent<BuildObj>() != null); } }
 
     [Fact]
@@ -63,7 +82,21 @@ public class NetTests {
         Play.Do("click Play");
         Play.Do("click MultyPlayer");
         Play.Shows(Play.Do("wait 1"), "\"OfflineMod\"", "\"MultyPlayer\"");
-        WithMaster(18901, () => {
+        // a master server that doesn't answer yet: the menu comes up at once all the same
+        TcpListener slow = new TcpListener(IPAddress.Loopback, 0);
+        slow.Start(1);
+        int slowPort = ((IPEndPoint)slow.LocalEndpoint).Port;
+        using (TcpClient first = new TcpClient("127.0.0.1", slowPort))
+        using (TcpClient second = new TcpClient("127.0.0.1", slowPort)) {
+            System.Diagnostics.Stopwatch started = System.Diagnostics.Stopwatch.StartNew();
+            Play.Menu("--master", Master(slowPort));
+            Assert.True(started.Elapsed.TotalSeconds < 10);
+            Play.Do("click Play");
+            Play.Do("click MultyPlayer");
+            Play.Shows(Play.Do("wait 1"), "\"OfflineMod\"");
+        }
+        slow.Stop();
+        WithMaster(18901, () => Assert.Empty(ThrownInExitPlayer(() => {
             Play.Menu("--master", Master(18901));
             Play.Do("click Play");
             Play.Until(() => ServersData == "|", 300);
@@ -79,8 +112,24 @@ public class NetTests {
                 Play.Until(() => Application.loadedLevel == 1, 300);
                 Play.Until(() => Application.loadedLevel == 0, 300);
                 Play.Shows(Play.Do("wait 1"), "\"Play\"");
+                // a server that takes the joiner and then drops the connection: back to the menu
+                TcpListener lost = new TcpListener(IPAddress.Loopback, 25599);
+                lost.Start();
+                Play.Do("wait 70");
+                Play.Do("click Play");
+                Play.Until(() => ServersData.Contains("Gone"), 300);
+                Play.Do("click MultyPlayer");
+                Play.Do("wait 30");
+                Play.Do("click Gone 3/10");
+                Play.Until(() => Application.loadedLevel == 1 && Net.IClient, 300);
+                Socket taken = lost.AcceptSocket();
+                taken.LingerState = new LingerOption(true, 0);
+                taken.Close();
+                lost.Stop();
+                Play.Until(() => Application.loadedLevel == 0, 300);
+                Play.Shows(Play.Do("wait 30"), "\"Play\"");
             }
-        });
+        })));
     }
 
     [Fact]

@@ -393,18 +393,21 @@ public class Connection {
             }
             else
             {
-                if (!(PauseRead))
+                lock (typeof(Net))
                 {
-                    if (!string.IsNullOrEmpty(MRM))
+                    if (!(PauseRead))
                     {
-                        MyReadMessage += MRM;
+                        if (!string.IsNullOrEmpty(MRM))
+                        {
+                            MyReadMessage += MRM;
+                        }
+                        MyReadMessage += System.Text.Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
+                        MRM = string.Empty;
                     }
-                    MyReadMessage += System.Text.Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
-                    MRM = string.Empty;
-                }
-                else
-                {
-                    MRM += System.Text.Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
+                    else
+                    {
+                        MRM += System.Text.Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
+                    }
                 }
                 Read();
             }
@@ -691,6 +694,7 @@ public static class Net {
         }
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     private static void SetConnection(Connection NewCon) {
         try
         {
@@ -713,13 +717,19 @@ public static class Net {
         }
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void ExitPlayer(int Num) {
+        if (Num < 0 || connections[Num] == null)
+        {
+            return;
+        }
         connections[Num].Close();
         connections[Num] = null;
         NullNums.Add(Num);
         ExitNums.Add(Num);
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void Update() {
         PingUpd();
         if (NewNums.Count > 0 && connectedPlayer != null)
@@ -780,6 +790,8 @@ public static class Net {
         else
         {
             DebugW.LogError("Error", false);
+            ResetAcceptArgs();
+            NotAccept = true;
         }
     }
 
@@ -891,6 +903,7 @@ public static class Net {
         }
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void ResetNet() {
         ClseAllConnections();
         ResetVars();
@@ -968,6 +981,7 @@ public static class Net {
         return ip;
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void Send(string Message, int PlayerNum = -1) {
         if (!string.IsNullOrEmpty(Message))
         {

@@ -4,6 +4,7 @@ using System.Net;
 using System.Collections.Generic;
 using System.Threading;
 using System.Text;
+using System.Runtime.CompilerServices;
 using System;
 
 public class MSPlugin : MonoBehaviour {
@@ -75,8 +76,8 @@ public class MSPlugin : MonoBehaviour {
         Port = port;
         IP = ip;
         ConnectAsync(ConnectArgs);
-        clientDone.WaitOne();
     }
+    [MethodImpl(MethodImplOptions.Synchronized)]
     void SetConnection(Con NewCon) {
         try {
             if (NullNums.Count < 1) {
@@ -92,7 +93,11 @@ public class MSPlugin : MonoBehaviour {
             DebugW.LogError(e);
         }
     }
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public void ExitPlayer(int Num) {
+        if (connections == null || Num < 0 || connections[Num] == null) {
+            return;
+        }
         connections[Num].Close();
         connections[Num] = null;
         NullNums.Add(Num);
@@ -122,6 +127,7 @@ public class MSPlugin : MonoBehaviour {
         clientDone.Set();
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     void IOUpdate() {
         for (int i = 0; i < connections.Count; i++) {
             if (connections[i] != null) {
@@ -159,6 +165,7 @@ public class MSPlugin : MonoBehaviour {
         return -1;
     }
 
+    [MethodImpl(MethodImplOptions.Synchronized)]
     void OnDestroy() {
         connections = null;
         try {
@@ -250,14 +257,16 @@ class Con {
                 M.ExitPlayer(MyNum);
                 return;
             }
-            if (!PauseRead) {
-                if (!string.IsNullOrEmpty(MRM)) {
-                    MyReadMessage += MRM;
+            lock (M) {
+                if (!PauseRead) {
+                    if (!string.IsNullOrEmpty(MRM)) {
+                        MyReadMessage += MRM;
+                    }
+                    MyReadMessage += Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
+                    MRM = string.Empty;
+                } else {
+                    MRM += Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
                 }
-                MyReadMessage += Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
-                MRM = string.Empty;
-            } else {
-                MRM += Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
             }
             Read();
         } else {
