@@ -9,6 +9,9 @@ public class BuildTests {
         Play.Offline();
         string open = Play.Do("click InvButton");
         Assert.True(GlobalVars.Inventory);
+        Texture[] backdrops = Play.Backdrops;
+        Play.Do("wait 1");
+        Assert.Equal(backdrops, Play.Backdrops);
         Assert.Equal(4, open.Split('\n').Count(l => l.StartsWith("[InvCell] at 21,")));
         Assert.Equal(21 + 4 + 7, open.Split('\n').Count(l => l.StartsWith("[InvCell]") && l.EndsWith("90x90")));
         Play.Do("down 160 300");
@@ -61,7 +64,7 @@ public class BuildTests {
     [Fact]
     public void PiecesArePlacedByTheirRulesReachTheSaveAndRefusedOnesStay() {
         Play.Offline();
-        Assert.True(Physics.Raycast(new Vector3(80, 50, 80), new Vector3(0, -1, 0), out RaycastHit ground, 100));
+        Assert.True(Physics.Raycast(new Vector3(96, 50, 40), new Vector3(0, -1, 0), out RaycastHit ground, 100));
         Vector3 p = ground.point, up = new Vector3(0, 1, 0);
         int start = Builds;
         foreach (AllGOcs o in ObjectsControl.AllObjs.Where(o => o != null && Vector3.Distance(o.transform.position, p) < 20)) {

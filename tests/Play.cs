@@ -38,6 +38,9 @@ public static class Play {
         Assert.True(done());
     }
 
+    // The textures drawn over the whole screen in the last frame.
+    public static Texture[] Backdrops { get { return GUI.drawn.Where(d => d.rect.width == Screen.width && d.rect.height == Screen.height).Select(d => d.texture).ToArray(); } }
+
     public static GameObject Me { get { return GlobalVars.MyNetGO.gameObject; } }
 
     public static void Shows(string screen, params string[] names) {

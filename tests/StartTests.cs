@@ -44,6 +44,9 @@ public class StartTests {
         Play.Offline();
         Play.Shows(Play.Do("press Escape"), "\"Main menu\"", "\"Return game\"");
         Assert.True(GlobalVars.Pause);
+        Texture[] backdrops = Play.Backdrops;
+        Play.Do("wait 1");
+        Assert.Equal(backdrops, Play.Backdrops);
         Assert.DoesNotContain("Main menu", Play.Do("click Return game"));
         Assert.False(GlobalVars.Pause);
         Play.Do("click PauseButton");
@@ -60,6 +63,8 @@ public class StartTests {
     [Fact]
     public void DebugWindowShowsTheLatestMessageExpandsFoldsAndClears() {
         Play.Menu();
+        // the sockets of a game closed just before report their end on their own threads
+        System.Threading.Thread.Sleep(500);
         DebugW.Reset();
         DebugW.Log("first");
         DebugW.LogError("second");

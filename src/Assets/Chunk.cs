@@ -33,6 +33,7 @@ public class Chunk {
 			}else
 			{
 				RemoveObj(i);
+				i--;
 			}
 		}
 
@@ -61,7 +62,7 @@ public class Chunk {
 	{
 		Mesh NBMesh;
 
-		if(MyNum - 1 >= 0 && ChunksController.AllChunks[MyNum - 1] != null)
+		if(MyNum % ChunksController.N != 0 && ChunksController.AllChunks[MyNum - 1] != null)
 		{
 			NBMesh = ChunksController.AllChunks[MyNum - 1].MyMesh;
 			SyncLeft(NBMesh, WidthPolys+1);

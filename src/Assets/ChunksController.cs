@@ -41,7 +41,7 @@ public static class ChunksController {
 			                                                 HeightPolys, 
 			                                                 WidthScale, 
 			                                                 HeightScale, 
-			                                                 MaxRandWidthHills, 
+			                                                 MinRandWidthHills, 
 			                                                 MaxRandWidthHills, 
 			                                                 MaxRandHeightHills, 
 			                                                 Hills, 

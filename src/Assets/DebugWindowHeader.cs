@@ -20,9 +20,10 @@ public class DebugW
 
 	public static void LogFile(object Message)
 	{
-		StreamWriter Writer = new StreamWriter ("Debug.txt", true);
-		Writer.WriteLine (Message.ToString ().Replace ("\n", string.Empty));
-		Writer.Close ();
+		using (StreamWriter Writer = new StreamWriter ("Debug.txt", true))
+		{
+			Writer.WriteLine (Message.ToString ().Replace ("\n", string.Empty));
+		}
 	}
 
 	public static void Log(object Message, bool CleanConsole = false)
@@ -129,7 +130,7 @@ public class DebugWindowHeader : MonoBehaviour
 	void OnGUI()
 	{
 		GUI.depth = 0;
-		if (Event.current.type.Equals(EventType.Repaint))
+		if (Event.current.type.Equals(EventType.Repaint) || Event.current.type.Equals(EventType.MouseUp))
 		{
 			DebugW.OnGUI ();
 		}

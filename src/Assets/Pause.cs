@@ -8,13 +8,16 @@ public class Pause : MonoBehaviour {
 
 	private bool MM;
 
+	private Texture2D Back;
+
 	private void Update () 
 	{
 		if(!GlobalVars.Inventory)
 		{
 			if(GlobalVars.Pause)
 			{
-				IO.DrawTexture(new RectW(0, 0, Screen.width, Screen.height), new Texture2D(1, 1), false);
+				if(Back == null) Back = new Texture2D(1, 1);
+				IO.DrawTexture(new RectW(0, 0, Screen.width, Screen.height), Back, false);
 				
 				if(!Click && IO.Escape)
 				{

@@ -153,7 +153,7 @@ public class PlayerScript : MonoBehaviour {
 			{
 				RotateX = -60;
 			}
-			Head.rotation = Quaternion.Euler(RotateX, transform.eulerAngles.y, Head.rotation.z);
+			Head.rotation = Quaternion.Euler(RotateX, transform.eulerAngles.y, Head.eulerAngles.z);
 		}
 	}
 

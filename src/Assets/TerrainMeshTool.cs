@@ -189,7 +189,7 @@ public static class TerrainMeshTool {
 			}
 			for(int i = LeftEdge; i <= RightEdge; i++)
 			{
-				int Y = Mathf.Abs(MoveNum - i)/(WP+1);
+				int Y = Mathf.Abs(MoveNum/(WP+1) - i/(WP+1));
 				int X = Mathf.Abs(i%(WP+1) - MoveNum%(WP+1));
 				float Leng = Mathf.Sqrt(Y*Y+X*X);
 				if(Leng <= MoveRadius && i != MoveNum)

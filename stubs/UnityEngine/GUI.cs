@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-    public enum EventType { Repaint }
+    public enum EventType { Repaint, MouseUp }
 
     public class Event {
         public static Event current { get; internal set; } = new Event();

@@ -15,6 +15,7 @@ public class InvVisualiser : MonoBehaviour {
     IE CurIE;
     bool ClickDD, DamClick;
     IE MoveIE;
+    Texture2D Back;
 
     public void Awake() {
         PI = GetComponent<PlayerInv>();
@@ -51,7 +52,8 @@ public class InvVisualiser : MonoBehaviour {
     void Update() {
         if (!GlobalVars.Pause) {
             if (GlobalVars.Inventory) {
-                IO.DrawTexture(new RectW(0, 0, Screen.width, Screen.height), new Texture2D(1, 1), false);
+                if (Back == null) Back = new Texture2D(1, 1);
+                IO.DrawTexture(new RectW(0, 0, Screen.width, Screen.height), Back, false);
                 if (!Click && IO.Escape) {
                     Close = true;
                     Click = true;

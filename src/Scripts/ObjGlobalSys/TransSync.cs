@@ -37,7 +37,7 @@ public class TransSync : MonoBehaviour {
     }
 
     float Mover(float Dist) {
-        return Time.deltaTime * Dist / Net.Ping;
+        return Time.deltaTime * Dist * PosChSpeed / Net.Ping;
     }
 
     void SetTrans() {
@@ -61,7 +61,7 @@ public class TransSync : MonoBehaviour {
             }
         }
         if (Net.IClient || Net.IServer && SclCT == CalcType.Client) {
-            if (GlobalVars.MyNetNum != GetComponent<AllGOcs>().MyPlayer || PosCT == CalcType.Serv) {
+            if (GlobalVars.MyNetNum != GetComponent<AllGOcs>().MyPlayer || SclCT == CalcType.Serv) {
                 if (SclMT == MoveType.SmoothNewPos && Net.IClient) {
                     if (Vector3.Distance(transform.localScale, NewScl) > 0.1f) {
                         transform.localScale = new Vector3(transform.localScale.x + MNO((NewScl.x - transform.localScale.x)) * Time.deltaTime * SclChSpeed / Net.Ping, transform.localScale.y + MNO(NewScl.y - transform.localScale.y) * Time.deltaTime * SclChSpeed / Net.Ping, transform.localScale.z + MNO(NewScl.z - transform.localScale.z) * Time.deltaTime * SclChSpeed / Net.Ping);
