@@ -79,10 +79,11 @@ public static class Host {
             return;
         }
         string rest = line.Trim().Substring(words[0].Length).Trim();
+        Vector2 at;
+        int count = 1;
         switch (words[0]) {
             case "click":
-                Vector2 at;
-                if (words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out at.x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out at.y)) {
+                if (words.Length == 3 && Number(words[1], out at.x) && Number(words[2], out at.y)) {
                 } else if (!Find(rest, out at)) {
                     Console.WriteLine("nothing drawn as \"" + rest + "\"");
                     return;
@@ -94,7 +95,11 @@ public static class Host {
                 break;
             case "down":
             case "move":
-                Pointer(Number(words[1]), Number(words[2]), words[0] == "down" ? TouchPhase.Began : TouchPhase.Moved);
+                if (words.Length != 3 || !Number(words[1], out at.x) || !Number(words[2], out at.y)) {
+                    Console.WriteLine("bad command: " + line.Trim());
+                    return;
+                }
+                Pointer(at.x, at.y, words[0] == "down" ? TouchPhase.Began : TouchPhase.Moved);
                 Frames(2);
                 break;
             case "up":
@@ -102,14 +107,22 @@ public static class Host {
                 Frames(2);
                 break;
             case "press":
-                KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
+                KeyCode key;
+                if (words.Length < 2 || !Enum.TryParse(words[1], out key) || words.Length > 2 && !int.TryParse(words[2], out count)) {
+                    Console.WriteLine("bad command: " + line.Trim());
+                    return;
+                }
                 Input.keys.Add(key);
-                Frames(words.Length > 2 ? int.Parse(words[2]) : 1);
+                Frames(count);
                 Input.keys.Remove(key);
                 Frame();
                 break;
             case "wait":
-                Frames(int.Parse(words[1]));
+                if (words.Length < 2 || !int.TryParse(words[1], out count)) {
+                    Console.WriteLine("bad command: " + line.Trim());
+                    return;
+                }
+                Frames(count);
                 break;
             default:
                 Console.WriteLine("unknown command: " + words[0]);
@@ -117,7 +130,7 @@ public static class Host {
         }
     }
 
-    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+    static bool Number(string s, out float f) { return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f); }
 
     // The centre of the element drawn last frame with this caption or texture name.
     public static bool Find(string name, out Vector2 centre) {

@@ -13,6 +13,10 @@ public class StartTests {
     [Fact]
     public void MenuPlayShowsModesEscapeGoesBackAndQuitsOnTheMainMenu() {
         Play.Shows(Play.Menu(), "\"Play\"");
+        // a mistyped command is refused and the game goes on
+        foreach (string typo in new[] { "move 1", "down a 2", "press Wq 5", "press W x", "wait", "wait ten" }) {
+            Play.Shows(Play.Do(typo), "\"Play\"");
+        }
         Play.Shows(Play.Do("click Play"), "\"OfflineMod\"", "\"MultyPlayer\"");
         string back = Play.Do("press Escape");
         Play.Shows(back, "\"Play\"");
