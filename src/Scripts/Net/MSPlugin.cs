@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Net.Sockets;
 using System.Net;
 using System.Collections.Generic;
-using System.Threading;
 using System.Text;
 using System.Runtime.CompilerServices;
 using System;
@@ -19,7 +18,6 @@ public class MSPlugin : MonoBehaviour {
     List<Con> connections;
     Socket ClientSocket;
     SocketAsyncEventArgs ConnectArgs;
-    private ManualResetEvent clientDone;
     [HideInInspector]
     public bool ServerWork;
     float Timer = 2;
@@ -61,7 +59,6 @@ public class MSPlugin : MonoBehaviour {
         }
         ServerWork = false;
         ClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-        clientDone = new ManualResetEvent(false);
         connections = new List<Con>();
         ResetConnectArgs();
         Connect(IP, Port);
@@ -124,7 +121,6 @@ public class MSPlugin : MonoBehaviour {
             ResetConnectArgs();
             Debug.Log("Don't connect MasterServer");
         }
-        clientDone.Set();
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
