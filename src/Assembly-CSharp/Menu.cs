@@ -31,9 +31,6 @@ public class Menu : UnityEngine.MonoBehaviour {
 
     private float Timer = 1f;
 
-    public Menu() {
-    }
-
     private void Start() {
         MainMenu = true;
         ServList = false;
@@ -96,7 +93,7 @@ public class Menu : UnityEngine.MonoBehaviour {
 
     public void DrawList() {
         IO.DrawTexture(new RectW(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height), IO.BlackTex, false, false, null);
-        if (!(END) & IO.Button(new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 2, UnityEngine.Screen.height / 25, UnityEngine.Screen.height, (int)(UnityEngine.Screen.height / 8.1f)), AllInscriptions.CreateNewServ, IO.ButtonTex, false, null) && IO.Click)
+        if (!END & IO.Button(new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 2, UnityEngine.Screen.height / 25, UnityEngine.Screen.height, (int)(UnityEngine.Screen.height / 8.1f)), AllInscriptions.CreateNewServ, IO.ButtonTex, false, null) && IO.Click)
         {
             Ip = IPAdress;
             Port = MyPort;
@@ -105,7 +102,7 @@ public class Menu : UnityEngine.MonoBehaviour {
         }
         for (int index = 0; index < Servers.Count; index++)
         {
-            if (!(END) & IO.Button(new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 2, (int)(UnityEngine.Screen.height / 12.5f) + UnityEngine.Screen.height / 8 * (index + 1), UnityEngine.Screen.height, (int)(UnityEngine.Screen.height / 8.1f)), string.Concat(new object[]{Servers[index].name, " ", Servers[index].CurPlayers, "/", Servers[index].MaxPlayers}), IO.ButtonTex, false, null) && IO.Click)
+            if (!END & IO.Button(new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 2, (int)(UnityEngine.Screen.height / 12.5f) + UnityEngine.Screen.height / 8 * (index + 1), UnityEngine.Screen.height, (int)(UnityEngine.Screen.height / 8.1f)), Servers[index].name + " " + Servers[index].CurPlayers + "/" + Servers[index].MaxPlayers, IO.ButtonTex, false, null) && IO.Click)
             {
                 Ip = Servers[index].ip;
                 Port = Servers[index].port;
@@ -163,7 +160,7 @@ public class Menu : UnityEngine.MonoBehaviour {
 
     private void GUISetIP() {
         RectW rw = new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 3 / 2, UnityEngine.Screen.height / 2, UnityEngine.Screen.height / 3, UnityEngine.Screen.height / 8);
-        if (IO.Click & IO.Button(rw, AllInscriptions.OfflineMod, IO.ButtonTex, false, null) && !Next && !(END))
+        if (IO.Click & IO.Button(rw, AllInscriptions.OfflineMod, IO.ButtonTex, false, null) && !Next && !END)
         {
             Ip = string.Empty;
             Port = 25537;
@@ -171,7 +168,7 @@ public class Menu : UnityEngine.MonoBehaviour {
             END = true;
         }
         RectW rw2 = new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 3 / 2, (int)(UnityEngine.Screen.height / 1.5f), UnityEngine.Screen.height / 3, UnityEngine.Screen.height / 8);
-        if (IO.Click & IO.Button(rw2, AllInscriptions.MultiPlayerMod, IO.ButtonTex, false, null) && !Next && !(END))
+        if (IO.Click & IO.Button(rw2, AllInscriptions.MultiPlayerMod, IO.ButtonTex, false, null) && !Next && !END)
         {
             Next = true;
             SetIP = false;
@@ -192,7 +189,7 @@ public class Menu : UnityEngine.MonoBehaviour {
             CP.SetParametres = true;
             Next = true;
             UnityEngine.Application.LoadLevel(UnityEngine.Application.loadedLevel + 1);
-            base.enabled = false;
+            enabled = false;
         }
     }
 }
@@ -224,7 +221,7 @@ public class ServerData {
     }
 
     public override string ToString() {
-        return string.Concat(new object[] {"S@", ip, "@", port, "@", !(comercial) ? '0' : '1', "@", name, "@", MaxPlayers, "@", CurPlayers, "@"});
+        return "S@" + ip + "@" + port + "@" + (!comercial ? '0' : '1') + "@" + name + "@" + MaxPlayers + "@" + CurPlayers + "@";
     }
 }
 public static class MiniTools {
@@ -269,7 +266,7 @@ public static class MiniTools {
     }
 
     public static string StringFromVector3(UnityEngine.Vector3 v3, int Accuracy) {
-        return System.Math.Round((double)v3.x, Accuracy).ToString() + "@" + System.Math.Round((double)v3.y, Accuracy).ToString() + "@" + System.Math.Round((double)v3.z, Accuracy).ToString();
+        return System.Math.Round(v3.x, Accuracy).ToString() + "@" + System.Math.Round(v3.y, Accuracy).ToString() + "@" + System.Math.Round(v3.z, Accuracy).ToString();
     }
 
     public static string StringFromTransform(UnityEngine.Transform Trans, int Accuracy) {
@@ -278,8 +275,7 @@ public static class MiniTools {
 
     public static UnityEngine.Vector3 GetVector3FromString(string Data) {
         float[] floatarr = GetFloatsFromString(Data, 3);
-        UnityEngine.Vector3 result = new UnityEngine.Vector3(floatarr[0], floatarr[1], floatarr[2]);
-        return result;
+        return new UnityEngine.Vector3(floatarr[0], floatarr[1], floatarr[2]);
     }
 }
 public class Connection {
@@ -395,7 +391,7 @@ public class Connection {
             {
                 lock (typeof(Net))
                 {
-                    if (!(PauseRead))
+                    if (!PauseRead)
                     {
                         if (!string.IsNullOrEmpty(MRM))
                         {
@@ -632,7 +628,7 @@ public static class Net {
     }
 
     public static void StartServer(int port) {
-        if (!(IClient))
+        if (!IClient)
         {
             string ip = GetCurrentIP();
             ServerSocket.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(ip), port));
@@ -649,7 +645,7 @@ public static class Net {
     }
 
     public static void Connect(string ip, int port) {
-        if (!(IServer))
+        if (!IServer)
         {
             ConnectArgs.RemoteEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(ip), port);
             Port = port;
@@ -746,9 +742,9 @@ public static class Net {
         }
         if (ExitNums.Count > 0 && disConnectedPlayer != null)
         {
-            for (int emt = 0; emt < ExitNums.Count; emt++)
+            for (int i = 0; i < ExitNums.Count; i++)
             {
-                disConnectedPlayer(ExitNums[emt]);
+                disConnectedPlayer(ExitNums[i]);
             }
             ExitNums = null;
             ExitNums = new System.Collections.Generic.List<int>();
@@ -859,9 +855,9 @@ public static class Net {
             {
                 connections[index].PauseRead = true;
                 string smb = connections[index].MyReadMessage;
-                int spl = GetIndexOfEnd('|', smb);
-                connections[index].MyReadMessage = spl > -1 ? string.Empty : smb;
-                if (!string.IsNullOrEmpty(smb) && spl > -1)
+                int end = GetIndexOfEnd('|', smb);
+                connections[index].MyReadMessage = end > -1 ? string.Empty : smb;
+                if (!string.IsNullOrEmpty(smb) && end > -1)
                 {
                     string PNum = "<" + index + ">";
                     if (IClient)
@@ -869,28 +865,28 @@ public static class Net {
                         PNum = string.Empty;
                     }
                     string NewSmbs;
-                    if (spl < smb.Length - 1)
+                    if (end < smb.Length - 1)
                     {
-                        NewSmbs = PNum + smb.Remove(spl + 1);
+                        NewSmbs = PNum + smb.Remove(end + 1);
                     }
                     else
                     {
                         NewSmbs = PNum + smb;
                     }
                     Input(NewSmbs);
-                    connections[index].MyReadMessage = smb.Remove(0, spl + 1);
+                    connections[index].MyReadMessage = smb.Remove(0, end + 1);
                 }
                 connections[index].PauseRead = false;
             }
         }
     }
 
-    private static int GetIndexOfEnd(char c, string Sourse) {
-        if (!string.IsNullOrEmpty(Sourse))
+    private static int GetIndexOfEnd(char c, string Source) {
+        if (!string.IsNullOrEmpty(Source))
         {
-            for (int i = Sourse.Length - 1; i > -1; i--)
+            for (int i = Source.Length - 1; i > -1; i--)
             {
-                if (Sourse[i] == c)
+                if (Source[i] == c)
                 {
                     return i;
                 }
@@ -905,7 +901,7 @@ public static class Net {
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void ResetNet() {
-        ClseAllConnections();
+        CloseAllConnections();
         ResetVars();
         ResetPing();
     }
@@ -921,7 +917,7 @@ public static class Net {
         connectedServ = null;
     }
 
-    private static void ClseAllConnections() {
+    private static void CloseAllConnections() {
         try
         {
             for (int index = 0; index < connections.Count; index++)
@@ -976,9 +972,7 @@ public static class Net {
     }
 
     public static string GetCurrentIP() {
-        string ip = "127.0.0.1";
-        ip = UnityEngine.Network.player.ipAddress;
-        return ip;
+        return UnityEngine.Network.player.ipAddress;
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
@@ -1020,9 +1014,6 @@ public static class Net {
     }
 }
 public class NetHeader : UnityEngine.MonoBehaviour {
-    public NetHeader() {
-    }
-
     private void Awake() {
         Net.EventsAdd();
         Net.Inst();
@@ -1069,10 +1060,10 @@ public static class MC {
             {
                 return;
             }
-            var fl = smb.IndexOf('|');
-            if (fl > -1)
+            int end = smb.IndexOf('|');
+            if (end > -1)
             {
-                smb = smb.Remove(fl);
+                smb = smb.Remove(end);
                 EndController(smb, int.Parse(PN));
                 Message = Message.Remove(0, Message.IndexOf('|') + 1);
                 NewMessage("<" + PN + ">" + Message);
@@ -1158,9 +1149,6 @@ public static class MC {
     }
 }
 public class RHead : UnityEngine.MonoBehaviour {
-    public RHead() {
-    }
-
     private void Awake() {
         Rand.Seed = UnityEngine.Random.seed;
     }

@@ -149,10 +149,10 @@ public class MSPlugin : MonoBehaviour {
             }
         }
     }
-    int GetIndexOfEnd(char c, string Sourse) {
-        if (!string.IsNullOrEmpty(Sourse)) {
-            for (int i = Sourse.Length - 1; i > -1; i--) {
-                if (Sourse[i] == c) {
+    int GetIndexOfEnd(char c, string Source) {
+        if (!string.IsNullOrEmpty(Source)) {
+            for (int i = Source.Length - 1; i > -1; i--) {
+                if (Source[i] == c) {
                     return i;
                 }
             }
