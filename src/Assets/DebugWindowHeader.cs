@@ -226,8 +226,7 @@ public static class IO
 	public static bool Label (RectW MyRect, string Text, bool Button = false, GUIStyle GS = null, bool Fade = false)
 	{
 		//отобразит текст, если включен Button = true, то вернёт true при нажатии на text
-		string s = Text;
-		AddElement (MyRect, null, Fade, s, Button, GS);
+		AddElement (MyRect, null, Fade, Text, Button, GS);
 		if (Button)
 			return CheckTupNoEC (MyRect);
 		else
@@ -237,8 +236,7 @@ public static class IO
 	public static bool DrawTexture(RectW MyRect, Texture2D Tex, bool Button = false, bool Fade = false, GUIStyle GS = null)
 	{
 		//отобразит текстуру, если включен Button = true, то вернёт true при нажатии на текстуру
-		bool b = Button;
-		AddElement (MyRect, Tex, Fade, string.Empty, b, GS);
+		AddElement (MyRect, Tex, Fade, string.Empty, Button, GS);
 		if (Button)
 			return CheckTupNoEC (MyRect);
 		else
@@ -247,9 +245,7 @@ public static class IO
 
 	public static bool Button (RectW MyRect, string Text, Texture2D Tex = null, bool Fade = false, GUIStyle GS = null)
 	{
-		string s = Text;
-		var gs = GS;
-		AddElement (MyRect, Tex, Fade, s, false, gs);
+		AddElement (MyRect, Tex, Fade, Text, false, GS);
 
 		return CheckTupNoEC (MyRect);
 	}

@@ -4,10 +4,6 @@ public static class Rand {
 
 	public static int Seed;
 
-	static Rand()
-	{
-	}
-
 	public static void SetRandSeed()
 	{
 		int tmp = Seed;
@@ -30,7 +26,7 @@ public static class Rand {
 	public static float Range(int a, float b)
 	{
 		Random.seed = Seed;
-		float ret = Random.Range((float)a, b);
+		float ret = Random.Range(a, b);
 		Random.seed = Seed;
 		SetRandSeed();
 		return ret;
@@ -39,7 +35,7 @@ public static class Rand {
 	public static float Range(float a, int b)
 	{
 		Random.seed = Seed;
-		float ret = Random.Range(a, (float)b);
+		float ret = Random.Range(a, b);
 		Random.seed = Seed;
 		SetRandSeed();
 		return ret;

@@ -129,7 +129,7 @@ public static class TerrainMeshTool {
 			int X = RandSymbol % (WP+1);
 			int Y = RandSymbol / (WP+1);
 			
-			if(X == 0 || X == WP || Y == 0 || Y == (int)vertices.Length / (WP+1) - 1)
+			if(X == 0 || X == WP || Y == 0 || Y == vertices.Length / (WP+1) - 1)
 			{
 				continue;
 			}
@@ -194,7 +194,7 @@ public static class TerrainMeshTool {
 				float Leng = Mathf.Sqrt(Y*Y+X*X);
 				if(Leng <= MoveRadius && i != MoveNum)
 				{
-					float ChangeY = (100f/(float)MoveRadius) * (MoveRadius - Leng) * (Move/100f) * 1.3f;
+					float ChangeY = (100f/MoveRadius) * (MoveRadius - Leng) * (Move/100f) * 1.3f;
 					if(Low == false && ChangeY > vertices[i].y || Low && ChangeY < vertices[i].y)
 					{
 						vertices[i].y = (float)Math.Round(ChangeY, 3);
@@ -231,8 +231,8 @@ public static class TerrainMeshTool {
 		Vector2[] UVs = new Vector2[vertices.Length];
 		for(int i = 0; i < UVs.Length; i++)
 		{
-			UVs[i].x = (float)(i % (WP+1)) / (float)WP;
-			UVs[i].y = (float)(i / (WP+1)) / (float)WP;
+			UVs[i].x = (float)(i % (WP+1)) / WP;
+			UVs[i].y = (float)(i / (WP+1)) / WP;
 		}
 		
 		Mesh NewMesh = new Mesh();

@@ -14,14 +14,9 @@ public class PlayerInv : MonoBehaviour {
         return Parts[PartNum].GetObj(Num);
     }
     public int SetNewObj(IE New, int PartNum) {
-        int Num = Parts[PartNum].SetNewObj(New);
-        if (Num != -1) {
-            return Num;
-        }
-        return -1;
+        return Parts[PartNum].SetNewObj(New);
     }
     public IE SetNewObj(IE New, int Num, int PartNum) {
-        IE a = Parts[PartNum].SetNewObj(New, Num);
-        return a;
+        return Parts[PartNum].SetNewObj(New, Num);
     }
 }

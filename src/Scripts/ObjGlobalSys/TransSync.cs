@@ -16,21 +16,21 @@ public class TransSync : MonoBehaviour {
         if (Net.IServer && PosCT == CalcType.Serv || (Net.IServer && !Net.ComercialServer || Net.IClient && PosCT == CalcType.Client)) {
             S = MiniTools.StringFromVector3(transform.position, 2);
             if (OldPos != S) {
-                Net.Send(AllComands.SyncObject + "" + GetComponent<AllGOcs>().MyIndividNum + "@0@" + S + "@", -1);
+                Net.Send(AllComands.SyncObject + GetComponent<AllGOcs>().MyIndividNum + "@0@" + S + "@", -1);
                 OldPos = S;
             }
         }
         if (Net.IServer && RotCT == CalcType.Serv || (Net.IServer && !Net.ComercialServer || Net.IClient && RotCT == CalcType.Client)) {
             S = MiniTools.StringFromVector3(transform.eulerAngles, 0);
             if (OldRot != S) {
-                Net.Send(AllComands.SyncObject + "" + GetComponent<AllGOcs>().MyIndividNum + "@1@" + S + "@", -1);
+                Net.Send(AllComands.SyncObject + GetComponent<AllGOcs>().MyIndividNum + "@1@" + S + "@", -1);
                 OldRot = S;
             }
         }
         if (Net.IServer && SclCT == CalcType.Serv || (Net.IServer && !Net.ComercialServer || Net.IClient && SclCT == CalcType.Client)) {
             S = MiniTools.StringFromVector3(transform.localScale, 2);
             if (OldScl != S) {
-                Net.Send(AllComands.SyncObject + "" + GetComponent<AllGOcs>().MyIndividNum + "@2@" + S + "@", -1);
+                Net.Send(AllComands.SyncObject + GetComponent<AllGOcs>().MyIndividNum + "@2@" + S + "@", -1);
                 OldScl = S;
             }
         }
