@@ -13,7 +13,7 @@ public class Menu : UnityEngine.MonoBehaviour {
 
     private bool SetIP;
 
-    private bool UF;
+    private bool UnFaded;
 
     public string ServersData;
 
@@ -79,11 +79,11 @@ public class Menu : UnityEngine.MonoBehaviour {
     }
 
     private void UpdateMain() {
-        if (!UF && IO.UnFade(0f, -1f))
+        if (!UnFaded && IO.UnFade(0f, -1f))
         {
-            UF = true;
+            UnFaded = true;
         }
-        if (IO.Click & IO.Button(new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 4 / 2, UnityEngine.Screen.height / 2, UnityEngine.Screen.height / 4, UnityEngine.Screen.height / 8), AllInscriptions.Play, IO.ButtonTex, false, null) && !Next && UF)
+        if (IO.Click & IO.Button(new RectW(UnityEngine.Screen.width / 2 - UnityEngine.Screen.height / 4 / 2, UnityEngine.Screen.height / 2, UnityEngine.Screen.height / 4, UnityEngine.Screen.height / 8), AllInscriptions.Play, IO.ButtonTex, false, null) && !Next && UnFaded)
         {
             Next = true;
             MainMenu = false;

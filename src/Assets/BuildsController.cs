@@ -18,18 +18,18 @@ public static class BuildsController {
 			R = MiniTools.GetFloatsFromString(Data, 11);
 		}
 
-		Vector3 R1 = new Vector3(R[1], R[2], R[3]);
-		Vector3 R2 = new Vector3(R[4], R[5], R[6]);
-		Vector3 R3 = new Vector3(R[7], R[8], R[9]);
+		Vector3 pos = new Vector3(R[1], R[2], R[3]);
+		Vector3 rot = new Vector3(R[4], R[5], R[6]);
+		Vector3 scl = new Vector3(R[7], R[8], R[9]);
 		
-		NewBuild((int)R[0], R1, R2, R3, !Try ? (int)R[10] : -1);
+		NewBuild((int)R[0], pos, rot, scl, !Try ? (int)R[10] : -1);
 	}
 
 	public static void NewBuild(int GlobalNum, Vector3 pos, Vector3 rot, Vector3 scl, int IndivNum = -1)
 	{
 		
-		Object BuildObj = Object.Instantiate(ObjectsControl.AllPrefs[GlobalNum], pos, Quaternion.Euler(rot));
-		GameObject Obj = (BuildObj as AllGOcs).gameObject;
+		Object Clone = Object.Instantiate(ObjectsControl.AllPrefs[GlobalNum], pos, Quaternion.Euler(rot));
+		GameObject Obj = (Clone as AllGOcs).gameObject;
 		ObjectsControl.SetNewObj(Obj.GetComponent<AllGOcs>(), IndivNum);
 		Obj.transform.localScale = scl;
 		Obj.GetComponent<BuildObj>().Pasted = true;

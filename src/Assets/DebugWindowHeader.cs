@@ -913,7 +913,7 @@ public class IE
 	public byte MyHP = 101;
 	public int Weight;
 	public GameObject MySpawnObj;
-	public int DamageValve;
+	public int DamageValue;
 
 	public IE(Texture2D Tex, int weight, int Damage, GameObject SO, byte HP, int count)
 	{
@@ -922,7 +922,7 @@ public class IE
 		MyHP = HP;
 		Weight = weight;
 		MySpawnObj = SO;
-		DamageValve = Damage;
+		DamageValue = Damage;
 	}
 	public IE(Texture2D Tex, int weight, int Damage, GameObject SO, int count)
 	{
@@ -930,7 +930,7 @@ public class IE
 		Count = count;
 		Weight = weight;
 		MySpawnObj = SO;
-		DamageValve = Damage;
+		DamageValue = Damage;
 	}
 	public IE(Texture2D Tex, int weight, int Damage, GameObject SO, byte HP)
 	{
@@ -938,7 +938,7 @@ public class IE
 		MyHP = HP;
 		Weight = weight;
 		MySpawnObj = SO;
-		DamageValve = Damage;
+		DamageValue = Damage;
 	}
 	public void Update()
 	{

@@ -6,7 +6,7 @@ public class Pause : MonoBehaviour {
 
 	private bool Click;
 
-	private bool MM;
+	private bool ToMainMenu;
 
 	private Texture2D Back;
 
@@ -29,9 +29,9 @@ public class Pause : MonoBehaviour {
 				                        AllInscriptions.MainMenu, 
 				                        IO.ButtonTex, 
 				                        false)
-				   && !MM)
+				   && !ToMainMenu)
 				{ 
-					MM = true;
+					ToMainMenu = true;
 					Click = true;
 				}
 				
@@ -39,7 +39,7 @@ public class Pause : MonoBehaviour {
 				                        AllInscriptions.Continue, 
 				                        IO.ButtonTex, 
 				                        false)
-				   && !MM)
+				   && !ToMainMenu)
 				{ 
 					GlobalVars.Pause = false;
 					Click = true;
@@ -64,7 +64,7 @@ public class Pause : MonoBehaviour {
 			Click = false;
 		}
 
-		if(MM && !Click)
+		if(ToMainMenu && !Click)
 		{
 			GlobalVars.Pause = false;
 			Application.LoadLevel("Menu");

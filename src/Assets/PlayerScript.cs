@@ -131,9 +131,9 @@ public class PlayerScript : MonoBehaviour {
 			if(transform.position.y < -300)
 			{
 				moveDirection.y = 0;
-				float Wdth = ChunksController.WidthPolys * ChunksController.WidthScale * ChunksController.N / 2;
-				float Hht = ChunksController.HeightPolys * ChunksController.HeightScale * ChunksController.N / 2;
-				transform.position = new Vector3(Wdth, ChunksController.GetHeight(Wdth, Hht) + GetComponent<CharacterController>().height, Hht);
+				float CenterX = ChunksController.WidthPolys * ChunksController.WidthScale * ChunksController.N / 2;
+				float CenterZ = ChunksController.HeightPolys * ChunksController.HeightScale * ChunksController.N / 2;
+				transform.position = new Vector3(CenterX, ChunksController.GetHeight(CenterX, CenterZ) + GetComponent<CharacterController>().height, CenterZ);
 			}
 		}
 

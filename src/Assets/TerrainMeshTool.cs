@@ -14,15 +14,15 @@ public static class TerrainMeshTool {
 		for(int i = 0; i < vertices.Length; i++)
 			stri += vertices[i].y + "@";
 		
-		StreamWriter G = new StreamWriter(path);
-		G.Write(stri);
-		G.Close();
+		StreamWriter writer = new StreamWriter(path);
+		writer.Write(stri);
+		writer.Close();
 	}
 	
 	public static Chunk ReadTerBase(string path)
 	{
 		StreamReader reader = new StreamReader(path);
-		string plus = reader.ReadToEnd();
+		string text = reader.ReadToEnd();
 		reader.Close();
 		int j = 0;
 		int id = 0;
@@ -33,9 +33,9 @@ public static class TerrainMeshTool {
 		int HeightPolys=0;
 		float WidthScale=0;
 		float HeightScale=0;
-		for(int i = j; i < plus.Length; i++)
+		for(int i = j; i < text.Length; i++)
 		{
-			c = plus[i];
+			c = text[i];
 			if(c == '@')
 			{
 				switch(id)
@@ -72,9 +72,9 @@ public static class TerrainMeshTool {
 		Vector3[] GenTerrain = GetBaseTerrain(WidthPolys, HeightPolys, WidthScale, HeightScale);
 		
 		id = 0;
-		for(int i = j; i < plus.Length; i++)
+		for(int i = j; i < text.Length; i++)
 		{
-			c = plus[i];
+			c = text[i];
 			if(c == '@')
 			{
 				GenTerrain[id].y = float.Parse(stri);

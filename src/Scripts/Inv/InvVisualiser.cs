@@ -159,7 +159,7 @@ public class InvVisualiser : MonoBehaviour {
                     if (hit.transform.tag != "Terrain") {
                         AllGOcs target = hit.transform.GetComponent<AllGOcs>();
                         if (target != null) {
-                            target.Damage(CurIE.DamageValve);
+                            target.Damage(CurIE.DamageValue);
                         }
                     }
                 }

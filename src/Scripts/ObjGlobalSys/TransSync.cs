@@ -53,7 +53,7 @@ public class TransSync : MonoBehaviour {
             if (GlobalVars.MyNetNum != GetComponent<AllGOcs>().MyPlayer || PosCT == CalcType.Serv) {
                 if (RotMT == MoveType.SmoothNewPos && Net.IClient) {
                     if (Vector3.Distance(transform.eulerAngles, NewRot) > 1) {
-                        transform.eulerAngles = new Vector3(transform.eulerAngles.x +  MNO((NewRot.x - transform.eulerAngles.x)) * Time.deltaTime * RotChSpeed / Net.Ping, transform.eulerAngles.y + MNO((NewRot.y - transform.eulerAngles.y)) * Time.deltaTime * RotChSpeed / Net.Ping, transform.eulerAngles.z + MNO((NewRot.z - transform.eulerAngles.z)) * Time.deltaTime * RotChSpeed / Net.Ping);
+                        transform.eulerAngles = new Vector3(transform.eulerAngles.x +  Sign(NewRot.x - transform.eulerAngles.x) * Time.deltaTime * RotChSpeed / Net.Ping, transform.eulerAngles.y + Sign(NewRot.y - transform.eulerAngles.y) * Time.deltaTime * RotChSpeed / Net.Ping, transform.eulerAngles.z + Sign(NewRot.z - transform.eulerAngles.z) * Time.deltaTime * RotChSpeed / Net.Ping);
                     } else {
                         transform.eulerAngles = NewRot;
                     }
@@ -64,7 +64,7 @@ public class TransSync : MonoBehaviour {
             if (GlobalVars.MyNetNum != GetComponent<AllGOcs>().MyPlayer || SclCT == CalcType.Serv) {
                 if (SclMT == MoveType.SmoothNewPos && Net.IClient) {
                     if (Vector3.Distance(transform.localScale, NewScl) > 0.1f) {
-                        transform.localScale = new Vector3(transform.localScale.x + MNO((NewScl.x - transform.localScale.x)) * Time.deltaTime * SclChSpeed / Net.Ping, transform.localScale.y + MNO(NewScl.y - transform.localScale.y) * Time.deltaTime * SclChSpeed / Net.Ping, transform.localScale.z + MNO(NewScl.z - transform.localScale.z) * Time.deltaTime * SclChSpeed / Net.Ping);
+                        transform.localScale = new Vector3(transform.localScale.x + Sign(NewScl.x - transform.localScale.x) * Time.deltaTime * SclChSpeed / Net.Ping, transform.localScale.y + Sign(NewScl.y - transform.localScale.y) * Time.deltaTime * SclChSpeed / Net.Ping, transform.localScale.z + Sign(NewScl.z - transform.localScale.z) * Time.deltaTime * SclChSpeed / Net.Ping);
                     } else {
                         transform.localScale = NewScl;
                     }
@@ -77,7 +77,7 @@ public class TransSync : MonoBehaviour {
         CheckTrans();
         SetTrans();
     }
-    int MNO(float f) {
+    int Sign(float f) {
         if (f > 0) {
             return 1;
         } else if (f < 0) {

@@ -16,12 +16,12 @@ public static class WorldGenerateSystem {
         GameObject Root = new GameObject("AllSO");
 
         for (int i = 0; i < SO.Length; i++) {
-            GameObject go0 = new GameObject(SO[i].name);
-            go0.transform.parent = Root.transform;
+            GameObject Group = new GameObject(SO[i].name);
+            Group.transform.parent = Root.transform;
             for (int j = 0; j < SOValues[i]; j++) {
                 GameObject go = (GameObject)GameObject.Instantiate(SO[i], GetSOPos(0), Quaternion.Euler(0, Rand.Range(0, 360), 0));
                 ObjectsControl.SetNewObj(go.GetComponent<AllGOcs>());
-                go.transform.parent = go0.transform;
+                go.transform.parent = Group.transform;
             }
         }
         for (int i = 0; i < ChunksController.AllChunks.Count; i++) {

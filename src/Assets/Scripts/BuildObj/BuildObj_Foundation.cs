@@ -47,11 +47,11 @@ public class BuildObj_Foundation : MonoBehaviour {
                     Vector3 DistV = Camera.main.transform.position;
                     DistV -= ColObj.position;
                     if (Mathf.Abs (DistV.x) > Mathf.Abs (DistV.z)) {
-                        transform.eulerAngles = new Vector3 (transform.eulerAngles.x, 180 * -Fio (DistV.x), transform.eulerAngles.z);
+                        transform.eulerAngles = new Vector3 (transform.eulerAngles.x, 180 * -NegativeSign (DistV.x), transform.eulerAngles.z);
                     } else {
-                        transform.eulerAngles = new Vector3 (transform.eulerAngles.x, 90 * -Fiomi (DistV.z), transform.eulerAngles.z);
+                        transform.eulerAngles = new Vector3 (transform.eulerAngles.x, 90 * -Sign (DistV.z), transform.eulerAngles.z);
                     }
-                    transform.position = new Vector3 (ColObj.position.x + Fiomi (DistV.x) * Size.x / 2, ColObj.position.y, ColObj.position.z + Fiomi (DistV.z) * Size.z / 2);
+                    transform.position = new Vector3 (ColObj.position.x + Sign (DistV.x) * Size.x / 2, ColObj.position.y, ColObj.position.z + Sign (DistV.z) * Size.z / 2);
                 }
             }
 
@@ -67,20 +67,20 @@ public class BuildObj_Foundation : MonoBehaviour {
     Vector3 GetVectToObj (Vector3 Target) {
         Vector3 DistV = transform.position - Target;
         if (Mathf.Abs (DistV.x) > Mathf.Abs (DistV.z)) {
-            DistV = new Vector3 (Fiomi (DistV.x), 0, 0);
+            DistV = new Vector3 (Sign (DistV.x), 0, 0);
         } else {
-            DistV = new Vector3 (0, 0, Fiomi (DistV.z));
+            DistV = new Vector3 (0, 0, Sign (DistV.z));
         }
         return DistV;
     }
-    float Fio (float In) {
+    float NegativeSign (float In) {
         if (In < 0) {
             return -1;
         } else {
             return 0;
         }
     }
-    float Fiomi (float In) {
+    float Sign (float In) {
         if (In == 0) {
             return 0;
         } else if (In > 0) {

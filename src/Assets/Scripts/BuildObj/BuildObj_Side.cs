@@ -60,10 +60,10 @@ public class BuildObj_Side : MonoBehaviour {
                 Vector3 DistV = pos - BPos;
                 if (Mathf.Abs (DistV.x) > Mathf.Abs (DistV.z)) {
                     transform.eulerAngles = new Vector3 (transform.eulerAngles.x, 0, transform.eulerAngles.z);
-                    transform.position = new Vector3 (ColObj.transform.position.x + Fiomi (DistV.x) * Size.x / 2, ColObj.transform.position.y, ColObj.transform.position.z);
+                    transform.position = new Vector3 (ColObj.transform.position.x + Sign (DistV.x) * Size.x / 2, ColObj.transform.position.y, ColObj.transform.position.z);
                 } else {
                     transform.eulerAngles = new Vector3 (transform.eulerAngles.x, 90, transform.eulerAngles.z);
-                    transform.position = new Vector3 (ColObj.transform.position.x, ColObj.transform.position.y, ColObj.transform.position.z + Fiomi (DistV.z) * Size.x / 2);
+                    transform.position = new Vector3 (ColObj.transform.position.x, ColObj.transform.position.y, ColObj.transform.position.z + Sign (DistV.z) * Size.x / 2);
                 }
                 TruePast = true;
             } else {
@@ -81,7 +81,7 @@ public class BuildObj_Side : MonoBehaviour {
     }
 
 
-    float Fiomi (float In) {
+    float Sign (float In) {
         if (In == 0) {
             return 0;
         } else if (In > 0) {

@@ -58,11 +58,11 @@ public static class InOutPlayersControlSys {
 	}
 	public static void SpawnNewPlayer(int Num, int IndividNum = -1) {
 		GameObject Prefab = ObjectsControl.AllPrefs [0].gameObject;
-        float C = (ChunksController.WidthPolys * ChunksController.WidthScale * ChunksController.N) / 2f, D = (ChunksController.HeightPolys * ChunksController.HeightScale * ChunksController.N) / 2f;
+        float CenterX = (ChunksController.WidthPolys * ChunksController.WidthScale * ChunksController.N) / 2f, CenterZ = (ChunksController.HeightPolys * ChunksController.HeightScale * ChunksController.N) / 2f;
 
         SetNewPlayer(Num, Object.Instantiate
             (Prefab,
-            new Vector3(C, ChunksController.GetHeight(C, D) + Prefab.GetComponent<CharacterController>().height, D),
+            new Vector3(CenterX, ChunksController.GetHeight(CenterX, CenterZ) + Prefab.GetComponent<CharacterController>().height, CenterZ),
             Prefab.transform.rotation) as GameObject);
 		GameObject NPlayer = GetPlayer (Num);
 		NPlayer.name = Random.Range (0f, 100f).ToString ();
