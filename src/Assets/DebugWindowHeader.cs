@@ -690,10 +690,10 @@ public static class IO
 
 	static int[] GetMove(Vector3 OldP, Vector3 NewP)
 	{
-		int[] i = new int[2];
-		i [0] = (int)(NewP.x - OldP.x);
-		i [1] = (int)(OldP.y - NewP.y);
-		return i;
+		int[] move = new int[2];
+		move [0] = (int)(NewP.x - OldP.x);
+		move [1] = (int)(OldP.y - NewP.y);
+		return move;
 	}
 
 	static Touch GetTouch(int id)
